@@ -63,7 +63,6 @@ public partial class Player : CharacterBody2D, IPlayer
     PlayerRepo.AnimationStartTrigger += AnimationPlayerPlay;
     PlayerRepo.AnimationStopTrigger += AnimationPlayerStop;
     PlayerRepo.JumpAudioPlayerTrigger += JumpAudioPlayer2DPlay;
-    PlayerRepo.JumpAudioPlayerTrigger -= JumpAudioPlayer2DPlay;
   }
   public void JumpAudioPlayer2DPlay()
   {
@@ -86,6 +85,7 @@ public partial class Player : CharacterBody2D, IPlayer
     _onStatusChangedBinding?.Dispose();
     this.PlayerRepo.AnimationStartTrigger -= AnimationPlayerPlay;
     this.PlayerRepo.AnimationStopTrigger -= AnimationPlayerStop;
+    this.PlayerRepo.JumpAudioPlayerTrigger -= JumpAudioPlayer2DPlay;
   }
 
   public async void OnStatusChanged(PlayerStatus newStatus)

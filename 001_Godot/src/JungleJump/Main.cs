@@ -1,5 +1,4 @@
 #pragma warning disable IDE0051 // Remove unused private members
-namespace JungleJump;
 
 using Chickensoft.AutoInject;
 using Chickensoft.GodotNodeInterfaces;

@@ -1,0 +1,5 @@
+using Chickensoft.GodotNodeInterfaces;
+
+public interface IEnemy : ICharacterBody2D {
+  void TakeDamage();
+}

@@ -1,0 +1,9 @@
+public enum PlayerStatus
+{
+    IDLE,
+    RUN,
+    JUMP,
+    CLIMB,
+    HURT,
+    DEAD
+}
