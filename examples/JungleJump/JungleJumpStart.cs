@@ -71,6 +71,11 @@ public static class JungleJumpStart
         return player;
     }
 
+    /// <summary>The enemy as the level holds it, walking from x 480.</summary>
+    public static Enemy Enemy() =>
+        With(new Enemy { Name = "Enemy", Position = new Vector2(480, 144) }, new Sprite2D(), Animations(("death", 0.5f)),
+            new CollisionShape2D(), new AudioStreamPlayer2D { Name = "EnemyHitAudioPlayer2D" });
+
     /// <summary>Level 1: a floor from x 0 to 40 on row 10, a ladder at x 20 (rows 6 to 9), two items and a
     /// door on row 9, the player's spawn point, the HUD, an enemy, spikes and a moving platform.</summary>
     public static LevelBase Level01()
@@ -89,8 +94,7 @@ public static class JungleJumpStart
             With(new Hud { Name = "Hud" },
                 With(new HBoxContainer { Name = "LifeCounter" }, new TextureRect(), new TextureRect(), new TextureRect()),
                 new Label { Name = "Score" }),
-            With(new Enemy { Name = "Enemy", Position = new Vector2(480, 144) }, new Sprite2D(), Animations(("death", 0.5f)),
-                new CollisionShape2D(), new AudioStreamPlayer2D { Name = "EnemyHitAudioPlayer2D" }),
+            Enemy(),
             spikes,
             With(new MovingPlatform { Name = "MovingPlatform", Position = new Vector2(560, 120), Offset = new Vector2(64, 0), Duration = 2 },
                 new TileMapLayer()));

@@ -58,6 +58,7 @@ namespace Godot
                 if (node is CanvasItem c && !c.Visible || node is CanvasLayer { Visible: false }) line += " hidden";
                 if (node is Label l) line += $" text=\"{l.Text}\"";
                 if (node is AudioStreamPlayer { Playing: true } or AudioStreamPlayer2D { Playing: true }) line += " playing";
+                if (node is Sprite2D { FlipH: true }) line += " flip_h";
                 if (node is Camera2D cam) line += $" limits={cam.LimitLeft}..{cam.LimitRight}";
                 if (node is AnimationPlayer a && a.CurrentAnimation != "") line += $" anim={a.CurrentAnimation}";
                 Console.WriteLine(line);
