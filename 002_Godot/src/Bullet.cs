@@ -1,6 +1,6 @@
 using Godot;
 
-public partial class Bullet : Area2D
+public partial class Bullet : Area2D, IBullet
 {
 	private Vector2 velocity = new Vector2(100, 100);
 	
@@ -31,6 +31,12 @@ public partial class Bullet : Area2D
 
 	public void _OnHitEnemy()
 	{
+		this.QueueFree();
+	}
+
+	public void _OnHitRock(Node2D body)
+	{
+		(body as IRock)?.Explode();
 		this.QueueFree();
 	}
 }

@@ -17,6 +17,7 @@ public partial class Enemy : Area2D, IEnemy
 	{
 		this._.GunCooldown.Timeout += OnGunCooldownTimeout;
 		BodyEntered += OnBodyEntered;
+		AreaEntered += OnAreaEntered;
 		this._.Sprite2D.Frame = (int)(GD.Randi() % 3);
 		var pathfollowChildren = this._.EnemyPaths.GetChildren();
 		// EnemyPaths must have at least one child, or the modulo divides by zero.
@@ -32,6 +33,7 @@ public partial class Enemy : Area2D, IEnemy
 	{
 		this._.GunCooldown.Timeout -= OnGunCooldownTimeout;
 		BodyEntered -= OnBodyEntered;
+		AreaEntered -= OnAreaEntered;
 	}
 
 	[GodotOverride]
@@ -66,6 +68,14 @@ public partial class Enemy : Area2D, IEnemy
 		if (body.IsInGroup("player"))
 		{
 			(body as IPlayer).Shield -= 50;
+		}
+	}
+
+	public void OnAreaEntered(Area2D area)
+	{
+		if (area.IsInGroup("Bullet"))
+		{
+			TakeDamage(1);
 		}
 	}
 

@@ -1,6 +1,6 @@
 using Godot;
 
-public partial class EnemyBullet : Area2D
+public partial class EnemyBullet : Area2D, IEnemyBullet
 {
 	private Vector2 velocity = new Vector2(500, 500);
 	

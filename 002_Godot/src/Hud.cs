@@ -9,6 +9,16 @@ public partial class Hud : CanvasLayer, IHud
     private Dictionary<string, Texture2D> barTextures;
 
     [GodotOverride]
+    public virtual void OnReady()
+    {
+        _.VBoxContainer.StartButton.Pressed += OnStartButtonPressed;
+        _.Timer.Timeout += OnTimerTimeout;
+        barTextures = new();
+        foreach (var color in new[] { "green", "yellow", "red" })
+            barTextures[color] = GD.Load<Texture2D>($"res://assets/bar_{color}.png");
+    }
+
+    [GodotOverride]
     public virtual void OnExitTree()
     {
         _.VBoxContainer.StartButton.Pressed -= OnStartButtonPressed;
@@ -31,7 +41,7 @@ public partial class Hud : CanvasLayer, IHud
     {
         _.MarginContainer.HBoxContainer.ShieldBar.TextureProgress = this.barTextures["green"];
         // Thresholds are inclusive: 0.4 shows red, 0.7 yellow, 0.71 stays green.
-        if (value <= 0.4)
+        if (value <= 0.4f)
         {
             _.MarginContainer.HBoxContainer.ShieldBar.TextureProgress = this.barTextures["red"];
         }

@@ -1,6 +1,6 @@
 using Godot;
 
-public partial class Player : RigidBody2D
+public partial class Player : RigidBody2D, IPlayer
 {
 	#region SIGNALS
 
@@ -44,8 +44,9 @@ public partial class Player : RigidBody2D
 
 	public void Reset()
 	{
-		// Only lives are restored; Shield is untouched and no LivesChanged is emitted.
+		// Only lives are restored; Shield is untouched.
 		lives = livesMax;
+		EmitSignal(SignalName.LivesChanged, lives);
 		this.Show();
 	}
 
@@ -53,6 +54,7 @@ public partial class Player : RigidBody2D
 	{
 		Input();
 		UpdateState(delta);
+		Autoload.Stage.PlayerPos = GlobalPosition;
 	}
 
 	public void Input()
@@ -95,7 +97,7 @@ public partial class Player : RigidBody2D
 		if ((this.Shield + delta) < 100)
 		{
 			this.Shield += (float) delta;
-			EmitSignal(SignalName.ShieldChanged, Shield);
+			EmitSignal(SignalName.ShieldChanged, Shield / 100);
 		}
 	}
 
@@ -113,7 +115,7 @@ public partial class Player : RigidBody2D
 
 	public void _OnBodyEnteredBullet(Node body)
 	{
-		if (body.IsInGroup("Rock"))
+		if (body.IsInGroup("rocks"))
 		{
 			// Each rock contact costs one life; LivesChanged comes before Dead.
 			lives -= 1;
@@ -121,7 +123,7 @@ public partial class Player : RigidBody2D
 			if (lives <= 0)
 			{
 				EmitSignal(SignalName.Dead);
-				QueueFree();
+				Hide();
 			}
 		}
 	}
@@ -141,7 +143,7 @@ public partial class Player : RigidBody2D
 		
 			// Costs 10 per call, so Shield can end below zero, for example 5 becomes -5.
 			Shield -= 10;
-			EmitSignal(SignalName.ShieldChanged, Shield);
+			EmitSignal(SignalName.ShieldChanged, Shield / 100);
 		}
 	}
 

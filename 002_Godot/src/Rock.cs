@@ -1,13 +1,13 @@
 using Godot;
 
-public partial class Rock : RigidBody2D
+public partial class Rock : RigidBody2D, IRock
 {
 	public float Size { get; set; }
 	private int RadiusPerSize = 25;
 	public Vector2 screenSize { get; set; }
 	
 	[Signal]
-	public delegate void ExplodedEventHandler(float _size, Vector2 _pos);
+	public delegate void ExplodedEventHandler(int size, float radius, Vector2 position, Vector2 velocity);
 
 	public override void _Ready()
 	{
@@ -52,7 +52,7 @@ public partial class Rock : RigidBody2D
 		// Rocks smaller than 1 are freed without Exploded, which ends the splitting.
 		if (Size >= 1)
 		{
-			EmitSignal(SignalName.Exploded, Size, this.GlobalPosition);
+			EmitSignal(SignalName.Exploded, Size, RadiusPerSize * Size, this.GlobalPosition, LinearVelocity);
 		}
 		QueueFree();
 	}

@@ -10,5 +10,6 @@ namespace Godot {
         static Autoload() {
             root = (Godot.Engine.GetMainLoop() as Godot.SceneTree)?.Root;
         }
+        public static Stage Stage => root.GetNode<Stage>("Stage");
     }
 }

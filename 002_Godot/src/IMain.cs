@@ -1,0 +1,3 @@
+using Chickensoft.GodotNodeInterfaces;
+
+public interface IMain : INode;
