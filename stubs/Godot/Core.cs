@@ -109,9 +109,7 @@ namespace Godot
         public static implicit operator Variant(bool v) => new(v);
         public static implicit operator Variant(int v) => new(v);
         public static implicit operator Variant(float v) => new(v);
-        public static implicit operator Variant(double v) => new(v);
         public static implicit operator Variant(string v) => new(v);
-        public static implicit operator Variant(StringName v) => new(v);
         public static implicit operator Variant(Vector2 v) => new(v);
         public static implicit operator Variant(GodotObject? v) => new(v);
         public static explicit operator string(Variant v) => v.AsString();
@@ -143,12 +141,10 @@ namespace Godot
 
     public static class GD
     {
-        static Random random = new();
+        static readonly Random random = new();
         internal static readonly Dictionary<string, Resource> Cache = new();
         public static void Print(params object[] what) => Console.WriteLine(string.Concat(what));
-        public static void Seed(ulong seed) => random = new Random((int)seed);
         public static uint Randi() => (uint)random.NextInt64(0, uint.MaxValue + 1L);
-        public static float Randf() => random.NextSingle();
         public static double RandRange(double from, double to) => from + random.NextDouble() * (to - from);
         public static int RandRange(int from, int to) => random.Next(from, to + 1);
 

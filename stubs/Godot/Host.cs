@@ -48,13 +48,14 @@ namespace Godot
             }
         }
 
-        /// <summary>Each node's path, class, position, visibility, and text where it has one.</summary>
+        /// <summary>Each node's path, class, position and scale, visibility, and text, sound, animation or timer where it has one.</summary>
         public static void Print(Node root)
         {
             foreach (var node in root.Tree())
             {
                 var line = $"{node.GetPath()} {node.GetType().Name}";
-                if (node is Node2D n2) line += $" pos={n2.Position}";
+                if (node is Node2D n2) line += $" pos={n2.Position}" + (n2.Scale != Vector2.One ? $" scale={n2.Scale}" : "");
+                if (node is Timer t && !t.IsStopped()) line += $" time_left={t.TimeLeft:0.##}";
                 if (node is CanvasItem c && !c.Visible || node is CanvasLayer { Visible: false }) line += " hidden";
                 if (node is Label l) line += $" text=\"{l.Text}\"";
                 if (node is AudioStreamPlayer { Playing: true } or AudioStreamPlayer2D { Playing: true }) line += " playing";

@@ -170,7 +170,7 @@ namespace Godot
         }
     }
 
-    public class Button : BaseButton { public string Text { get; set; } = ""; }
+    public class Button : BaseButton { }
     public class Range : Control { public double Value { get; set; } public double MaxValue { get; set; } = 100; }
     public class TextureProgressBar : Range { public Texture2D? TextureProgress { get; set; } }
 
@@ -332,12 +332,13 @@ namespace Godot
         public event Action? ScreenExited;
         bool onScreen = true;
 
-        /// <summary>Emits ScreenExited when the node's global position leaves the window's rectangle.</summary>
+        /// <summary>Emits ScreenExited when the node's rectangle (20 × 20 around it, transformed) has left the window.</summary>
         void IStepped.Advance(bool physics, double delta)
         {
             var size = GetViewport().GetVisibleRect().Size;
-            var p = GlobalPosition;
-            var now = p.X >= 0 && p.Y >= 0 && p.X <= size.X && p.Y <= size.Y;
+            var t = GlobalTransform;
+            var c = new[] { t * new Vector2(-10, -10), t * new Vector2(10, 10), t * new Vector2(-10, 10), t * new Vector2(10, -10) };
+            var now = c.Max(p => p.X) >= 0 && c.Min(p => p.X) <= size.X && c.Max(p => p.Y) >= 0 && c.Min(p => p.Y) <= size.Y;
             if (onScreen && !now)
                 Raise(nameof(ScreenExited));
             onScreen = now;

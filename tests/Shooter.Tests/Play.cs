@@ -29,15 +29,16 @@ static class Play
     public static T Get<T>(string path) where T : class => Game.GetNode<T>(path);
     public static Godot.Collections.Array<Node> Group(string group) => Tree.GetNodesInGroup(group);
 
-    /// <summary>Game over, start pressed, "Get Ready" waited out; a rock at rest keeps wave 1 on, and no
-    /// enemy an earlier test scheduled comes. As in the start, no test context waits for the game's async methods.</summary>
+    /// <summary>What an earlier test began played out, game over, start pressed, "Get Ready" waited out; a
+    /// rock at rest keeps wave 1 on. As in the start, no test context waits for the game's async methods.</summary>
     public static void NewGame()
     {
         SynchronizationContext.SetSynchronizationContext(null);
-        Get<Godot.Timer>("EnemyTimer").Stop();
-        Input.WarpMouse(new(576, 324));
+        Step(121);
         Game.GameOver();
         Step(121);
+        Get<Godot.Timer>("EnemyTimer").Stop();
+        Input.WarpMouse(new(576, 324));
         Press("ui_accept", 121);
         NewRock();
     }
