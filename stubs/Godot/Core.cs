@@ -149,11 +149,13 @@ namespace Godot
         public static int RandRange(int from, int to) => random.Next(from, to + 1);
 
         /// <summary>Returns what the host registered for the path (Resource.TakeOverPath);
-        /// missing art is a blank placeholder texture.</summary>
-        public static T Load<T>(string path) where T : class =>
-            Cache.TryGetValue(path, out var r) ? (T)(object)r
-            : typeof(T).IsAssignableFrom(typeof(PlaceholderTexture2D)) ? (T)(object)new PlaceholderTexture2D()
-            : throw new InvalidOperationException($"Cannot load resource at path: '{path}'.");
+        /// missing art is a blank placeholder texture, kept for the path as Godot keeps what it loads.</summary>
+        public static T Load<T>(string path) where T : class
+        {
+            if (!Cache.ContainsKey(path) && typeof(T).IsAssignableFrom(typeof(PlaceholderTexture2D)))
+                new PlaceholderTexture2D().TakeOverPath(path);
+            return Cache.TryGetValue(path, out var r) ? (T)(object)r : throw new InvalidOperationException($"Cannot load resource at path: '{path}'.");
+        }
     }
 
     public static class Engine

@@ -57,6 +57,7 @@ namespace Godot
                 if (node is Node2D n2) line += $" pos={n2.Position}" + (n2.Scale != Vector2.One ? $" scale={n2.Scale}" : "");
                 if (node is Timer t && !t.IsStopped()) line += $" time_left={t.TimeLeft:0.##}";
                 if (node is CanvasItem c && !c.Visible || node is CanvasLayer { Visible: false }) line += " hidden";
+                if (node is TextureProgressBar bar) line += $" value={bar.Value:0.##} texture={bar.TextureProgress?.ResourcePath}";
                 if (node is Label l) line += $" text=\"{l.Text}\"";
                 if (node is AudioStreamPlayer { Playing: true } or AudioStreamPlayer2D { Playing: true }) line += " playing";
                 if (node is Sprite2D { FlipH: true }) line += " flip_h";

@@ -19,9 +19,6 @@ static class Play
 
     static Main Start()
     {
-        // Art for the shield bar, to tell its colours apart.
-        foreach (var color in new[] { "green", "yellow", "red" })
-            new Texture2D().TakeOverPath($"res://assets/bar_{color}.png");
         ShooterStart.Register();
         return ShooterStart.Start();
     }
