@@ -108,12 +108,7 @@ namespace Chickensoft.AutoInject
             protected override object? Invoke(MethodInfo? method, object?[]? args)
             {
                 var types = method!.GetParameters().Select(p => p.ParameterType).ToArray();
-                try { return target.GetType().GetMethod(method.Name, 0, types)!.Invoke(target, args); }
-                catch (TargetInvocationException e) when (e.InnerException != null)
-                {
-                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-                    throw;
-                }
+                return target.GetType().GetMethod(method.Name, 0, types)!.Invoke(target, BindingFlags.DoNotWrapExceptions, null, args, null);
             }
         }
     }
