@@ -40,7 +40,9 @@ public partial class Enemy : CharacterBody2D, IEnemy {
     // leaves it unflipped.
     Sprite2D.FlipH = velocity.X > 0;
 
+    Velocity = velocity;
     MoveAndSlide();
+    velocity = Velocity;
 
     // for each collision, turn around at walls and hurt the player on contact
     for (int i = 0; i < GetSlideCollisionCount(); i++) {

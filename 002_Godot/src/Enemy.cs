@@ -83,6 +83,8 @@ public partial class Enemy : Area2D, IEnemy
 	{
 		for (int i = 0; i < n; i++)
 		{
+			// Explode stops the gun, and a freed enemy fires no more.
+			if (!IsInstanceValid(this) || this._.GunCooldown.IsStopped()) return;
 			Shoot();
 			await ToSignal(GetTree().CreateTimer(delay), Timer.SignalName.Timeout);
 		}

@@ -103,6 +103,7 @@ public partial class Main : Godot.Node, IMain
     public void GameOver()
     {
         playing = false;
+        _.EnemyTimer.Stop();
         _.HUD.GameOver();
         _.Music.Stop();
     }

@@ -126,6 +126,10 @@ public class JobTests
         Play.Tree.BeginContact(enemy, level.GetNode("World"), new Vector2(-1, 0));
         Play.Step(3);
         Assert.Equal((-50f, false), (enemy.Velocity.X, enemy.Sprite2D.FlipH));
+        Play.Tree.EndContact(enemy, level.GetNode("World"));
+        Play.Tree.BeginContact(enemy, level.GetNode("World"), Vector2.Up);
+        Play.Step(10);
+        Assert.Equal(0, enemy.Velocity.Y);
         enemy.Position = player.Position + new Vector2(0, 16);
         Play.Tree.BeginContact(player, enemy, Vector2.Up);
         Play.Step();

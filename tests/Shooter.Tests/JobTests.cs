@@ -65,7 +65,7 @@ public class JobTests
         Assert.Equal(2, lives.Count(i => i.Visible));
         Tree.BeginContact(NewRock(), Ship);
         Tree.BeginContact(NewRock(), Ship);
-        Assert.Equal(("Game Over", false, false), (Message.Text, Ship.Visible, Get<AudioStreamPlayer>("Music").Playing));
+        Assert.Equal(("Game Over", false, false, true), (Message.Text, Ship.Visible, Get<AudioStreamPlayer>("Music").Playing, Get<Timer>("EnemyTimer").IsStopped()));
         Step(121);
         Press("ui_accept");
         Assert.Equal((3, true), (lives.Count(i => i.Visible), Ship.Visible));
@@ -82,11 +82,14 @@ public class JobTests
         Assert.Equal((Ship, 3), (enemy.Target, Tree.Root.GetChildren().Except(old).Count(n => n is EnemyBullet)));
         Tree.BeginContact(Shoot(), enemy);
         Assert.Equal("flash", (string)enemy.GetNode<AnimationPlayer>("AnimationPlayer").CurrentAnimation);
+        Step(68);
         var shield = Ship.Shield;
         Tree.BeginContact(enemy, Ship);
         Assert.Equal(shield - 50, Ship.Shield);
+        var laser = enemy.GetNode<AudioStreamPlayer>("LaserSound");
+        laser.Stop();
         Step(31);
-        Assert.False(IsInstanceValid(enemy));
+        Assert.False(IsInstanceValid(enemy) || laser.Playing);
     }
 
     [Fact]

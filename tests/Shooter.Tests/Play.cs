@@ -34,7 +34,6 @@ static class Play
         Step(121);
         Game.GameOver();
         Step(121);
-        Get<Godot.Timer>("EnemyTimer").Stop();
         Input.WarpMouse(new(576, 324));
         Press("ui_accept", 121);
         NewRock();
