@@ -14,7 +14,7 @@ public interface IPlayerRepo : IDisposable
     void ChangeOnLadder(bool newValue);
     bool CalculateFlipH(bool left, bool right, bool FlipH);
 
-    Vector2 CalcualteVelocity(
+    Vector2 CalculateVelocity(
         bool left,
         bool right,
         bool up,

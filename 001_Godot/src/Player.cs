@@ -135,7 +135,7 @@ public partial class Player : CharacterBody2D, IPlayer
     var isDownActionPressed = Input.IsActionPressed(GameInputs.Down);
 
     Sprite2D.FlipH = PlayerRepo.CalculateFlipH(isLeftActionPressed, isRightActionPressed, Sprite2D.FlipH);
-    Velocity = PlayerRepo.CalcualteVelocity(isLeftActionPressed, isRightActionPressed, isUpActionPressed, isDownActionPressed,
+    Velocity = PlayerRepo.CalculateVelocity(isLeftActionPressed, isRightActionPressed, isUpActionPressed, isDownActionPressed,
       isJumpActionPressed, IsOnFloor(), ClimbSpeed, RunSpeed, JumpSpeed, DoubleJumpFactor, Gravity, delta, Velocity);
     MoveAndSlide();
 

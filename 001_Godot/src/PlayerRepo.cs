@@ -67,7 +67,7 @@ public class PlayerRepo : IPlayerRepo, IDisposable
         return FlipH;
     }
 
-    public Vector2 CalcualteVelocity(
+    public Vector2 CalculateVelocity(
         bool left,
         bool right,
         bool up,

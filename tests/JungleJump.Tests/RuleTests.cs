@@ -5,7 +5,7 @@ using Xunit;
 public class RuleTests
 {
     static Vector2 Velocity(PlayerRepo repo, bool up = false, bool down = false, bool jump = false, bool floor = true) =>
-        repo.CalcualteVelocity(false, false, up, down, jump, floor, 50, 150, -300, 1.5f, 600, 0.1, new Vector2(10, 20));
+        repo.CalculateVelocity(false, false, up, down, jump, floor, 50, 150, -300, 1.5f, 600, 0.1, new Vector2(10, 20));
 
     [Fact]
     public void HurtOrDeadKeepsVelocity()
