@@ -147,7 +147,7 @@ public partial class LevelBase : Node2D, IProvide<ILevelRepo>, IProvide<IPlayerR
 
 	public void OnLaddersBodyEntered(Node2D other)
 	{
-		if (other is IPlayer player)
+		if (other is IPlayer)
 		{
 			PlayerRepo.ChangeOnLadder(true);
 		}
@@ -155,7 +155,7 @@ public partial class LevelBase : Node2D, IProvide<ILevelRepo>, IProvide<IPlayerR
 
 	public void OnLaddersBodyExited(Node2D other)
 	{
-		if (other is IPlayer player)
+		if (other is IPlayer)
 		{
 			PlayerRepo.ChangeOnLadder(false);
 		}
