@@ -97,9 +97,9 @@ public partial class Enemy : Area2D, IEnemy
 		// The spread is in radians: 0.2 is about 11.5 degrees either side.
 		bullet_direction = bullet_direction.Rotated((float)GD.RandRange(-bulletSpread, bulletSpread));
 		var bullet = bulletScene.Instantiate();
-		var main_node = GetTree().Root;
+		var root = GetTree().Root;
 		// The bullet goes under the root so it outlives this enemy.
-		main_node.AddChild(bullet);
+		root.AddChild(bullet);
 		(bullet as IEnemyBullet).Start(GlobalPosition, bullet_direction);
 	}
 

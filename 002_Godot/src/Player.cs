@@ -132,13 +132,13 @@ public partial class Player : RigidBody2D, IPlayer
 	{
 		if (Shield > 0)
 		{
-			Node2D hidden = this.GetNode<Node2D>("Shield");
-			hidden.Show();
-			CollisionShape2D hiddenShape = hidden.GetNode<CollisionShape2D>("ShieldSquare");
+			Node2D shield = this.GetNode<Node2D>("Shield");
+			shield.Show();
+			CollisionShape2D shieldShape = shield.GetNode<CollisionShape2D>("ShieldSquare");
 		
-			if (hiddenShape.Disabled)
+			if (shieldShape.Disabled)
 			{
-				hiddenShape.Disabled = false;
+				shieldShape.Disabled = false;
 			}
 		
 			// Costs 10 per call, so Shield can end below zero, for example 5 becomes -5.
@@ -161,7 +161,7 @@ public partial class Player : RigidBody2D, IPlayer
 		
 			Marker2D muzzle = (Marker2D) this.GetNode("Muzzle");
 			// Spawned at the muzzle's global transform, so the bullet leaves in the ship's facing.
-			Node2D bullet = (Node2D) Autoload.Stage.Spawn(Autoload.Stage.BulletScene, muzzle.GlobalTransform);
+			Node bullet = Autoload.Stage.Spawn(Autoload.Stage.BulletScene, muzzle.GlobalTransform);
 					
 			bullet.GetNode<CpuParticles2D>("CpuParticles2D").Emitting = true;
 		}
