@@ -10,7 +10,7 @@ using Xunit;
 public class JobTests
 {
     [Fact]
-    public void J1_BootRecordsTheScriptsAndTheTypeRegistry()
+    public void BootRecordsTheScriptsAndTheTypeRegistry()
     {
         Assert.Equal(godot_bool.True, JungleJumpStart.Boot());
         Assert.Contains(typeof(Player), ScriptManagerBridge.ScriptTypes);
@@ -18,7 +18,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J2_TitleThenJumpStartsLevelOne()
+    public void TitleThenJumpStartsLevelOne()
     {
         var game = Play.NewGame();
         Assert.IsType<Title>(Assert.Single(game.GetChildren()));
@@ -28,7 +28,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J3_LevelIsBuiltFromItsTiles()
+    public void LevelIsBuiltFromItsTiles()
     {
         var level = Play.Level();
         var player = level.GetNode<Player>("Player");
@@ -44,7 +44,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J4_RunJumpDoubleJumpAndClimb()
+    public void RunJumpDoubleJumpAndClimb()
     {
         var level = Play.Level();
         var player = level.GetNode<Player>("Player");
@@ -85,7 +85,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J5_TouchedItemScores()
+    public void TouchedItemScores()
     {
         var level = Play.Level();
         var item = level.GetNode("Item");
@@ -97,7 +97,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J6_EnemySideAndDangerHurtUntilTheTitle()
+    public void EnemySideAndDangerHurtUntilTheTitle()
     {
         var level = Play.Level();
         var player = level.GetNode<Player>("Player");
@@ -118,7 +118,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J7_EnemyTurnsHurtsIsStompedAndFalls()
+    public void EnemyTurnsHurtsIsStompedAndFalls()
     {
         var level = Play.Level();
         var enemy = level.GetNode<Enemy>("Enemy");
@@ -148,7 +148,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J8_DoorAfterTheLastLevelShowsTheTitle()
+    public void DoorAfterTheLastLevelShowsTheTitle()
     {
         var level = Play.Level();
         Play.Tree.BeginContact(level.GetNode("Door"), level.GetNode("Player"));
@@ -157,7 +157,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J9_PlatformMovesByOffsetAndBack()
+    public void PlatformMovesByOffsetAndBack()
     {
         var platform = Play.Level().GetNode<MovingPlatform>("MovingPlatform");
         Play.Step(60);
@@ -180,7 +180,7 @@ public class JobTests
     }
 
     [Fact]
-    public void J10_FakeNodeTreeOnlyOnAutoConnectNodes()
+    public void FakeNodeTreeOnlyOnAutoConnectNodes()
     {
         var level = Play.Level();
         var enemy = JungleJumpStart.Enemy();

@@ -1,7 +1,7 @@
 public class JobTests
 {
     [Fact]
-    public void K1_NewGame()
+    public void StartButtonBeginsANewGame()
     {
         NewGame();
         Game.GameOver();
@@ -16,7 +16,7 @@ public class JobTests
     }
 
     [Fact]
-    public void K2_Waves()
+    public void ClearedWaveBringsTheNext()
     {
         NewGame();
         Tree.CallGroup("rocks", Node.MethodName.QueueFree);
@@ -28,7 +28,7 @@ public class JobTests
     }
 
     [Fact]
-    public void K3_Rocks()
+    public void ShotRockExplodesAndItsPiecesLeaveTheScreen()
     {
         NewGame();
         var (rock, bullet) = (NewRock(), Shoot());
@@ -42,7 +42,7 @@ public class JobTests
     }
 
     [Fact]
-    public void K4_Ship()
+    public void ShipFollowsTheMouseShootsAndShields()
     {
         NewGame();
         Input.WarpMouse(new(576, 600));
@@ -57,7 +57,7 @@ public class JobTests
     }
 
     [Fact]
-    public void K5_Lives()
+    public void RockHitsCostLivesUntilGameOver()
     {
         NewGame();
         var lives = Game.GetNode(Bar + "LivesCounter").GetChildren().Cast<TextureRect>();
@@ -72,7 +72,7 @@ public class JobTests
     }
 
     [Fact]
-    public void K6_Enemy()
+    public void EnemyFiresBurstsTakesHitsAndExplodes()
     {
         NewGame();
         Step(60);
@@ -93,7 +93,7 @@ public class JobTests
     }
 
     [Fact]
-    public void K7_Bullets()
+    public void BulletsFlyAndAreFreed()
     {
         NewGame();
         var shot = GD.Load<PackedScene>("res://scenes/enemy_bullet.tscn").Instantiate<EnemyBullet>();
@@ -110,7 +110,7 @@ public class JobTests
     }
 
     [Fact]
-    public void K8_Pause()
+    public void PauseFreezesTheGame()
     {
         NewGame();
         Input.WarpMouse(new(576, 600));
@@ -123,7 +123,7 @@ public class JobTests
     }
 
     [Fact]
-    public void K9_Hud()
+    public void WaveMessageHidesWithItsTimer()
     {
         NewGame();
         Assert.Equal(("Wave 1", true), (Message.Text, Message.Visible));
